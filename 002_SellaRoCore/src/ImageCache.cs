@@ -2,6 +2,7 @@ using System;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.File;
+using Cirrious.MvvmCross.Plugins.DownloadCache;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,16 +6,12 @@ using Android.OS;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
-using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Webkit;
 using Android.Widget;
 using Cirrious.CrossCore;
-using Cirrious.CrossCore.Converters;
 using Cirrious.CrossCore.IoC;
-using Cirrious.CrossCore.Platform;
-using Cirrious.CrossCore.Plugins;
 using Cirrious.MvvmCross.Droid.Views;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Gcm.Client;
@@ -104,6 +100,7 @@ namespace SellaRo.Droid
 
             _webView.SetWebChromeClient(new WebChromeClient());
             _webView.SetWebViewClient(new HybridWebViewClient { Activity = this });
+            _webView.AddJavascriptInterface(new NativeAndroid(this, _webView, FindViewById<ScrollView>(Resource.Id.ScrollView)), "NativeAndroid");
             //Enable webview local storage
             _webView.Settings.JavaScriptEnabled = true;
             _webView.Settings.DomStorageEnabled = true;
@@ -119,13 +116,13 @@ namespace SellaRo.Droid
                 // direct call fail on lollipop
                 var webViewClazz = JNIEnv.FindClass(typeof (WebView));
                 var webViewSetWebContentsDebuggingEnabledMethod = JNIEnv.GetStaticMethodID(webViewClazz, "setWebContentsDebuggingEnabled", "(Z)V");
-                JNIEnv.CallStaticVoidMethod(webViewClazz, webViewSetWebContentsDebuggingEnabledMethod, new JValue(Constants.BuildType == BuildType.Dev));
+                JNIEnv.CallStaticVoidMethod(webViewClazz, webViewSetWebContentsDebuggingEnabledMethod, new JValue(Constants.BuildType.ToString().StartsWith("DEV")));
             }
             _webView.Settings.DatabaseEnabled = true;
             _webView.LoadUrl("javascript:window.IS_DEVICE = true;");
             _webView.LoadUrl(string.Format("javascript:window.SERVERS_URL = '{0}';", Constants.ServersUrl));
 
-            if (Constants.BuildType == BuildType.Dev)
+            if (Constants.BuildType.ToString().StartsWith("DEV"))
             {
                 _webView.LoadUrl(Constants.DevHtmlAddress);
             }
@@ -287,7 +284,9 @@ namespace SellaRo.Droid
         protected override void OnPause()
         {
             base.OnPause();
-            AppHelpers.OnPause();
+            //A restored MainActivity pauses before SplashScreen has set the app up
+            if (Settings.AppState != null)
+                AppHelpers.OnPause();
         }
 
         protected override void OnStart()
