@@ -27,6 +27,7 @@ namespace Android
         private static readonly List<Activity> Activities = new List<Activity>();
         private static readonly List<Tuple<Context, BroadcastReceiver, string>> Receivers = new List<Tuple<Context, BroadcastReceiver, string>>();
         private static Thread _mainThread;
+        private static int _pending;
         private static int _width = 360;
         private static int _height = 640;
 
@@ -44,7 +45,24 @@ namespace Android
                 Console.WriteLine(line);
         }
 
-        public static void Post(Action action) { Queue.Add(action); }
+        public static void Post(Action action)
+        {
+            Interlocked.Increment(ref _pending);
+            Queue.Add(action);
+        }
+
+        /// <summary>
+        /// Waits until the main thread has had nothing to do for 50 ms, as a user waits for the screen.
+        /// </summary>
+        public static void WaitUntilIdle()
+        {
+            do
+            {
+                SpinWait.SpinUntil(() => Volatile.Read(ref _pending) == 0);
+                Thread.Sleep(50);
+            }
+            while (Volatile.Read(ref _pending) != 0);
+        }
 
         internal static void RunOnMain(Action action)
         {
@@ -76,7 +94,10 @@ namespace Android
             Launch(new Intent(app, activity));
             Action next;
             while (Activities.Count > 0 && Queue.TryTake(out next, inputEnded() ? 1500 : Timeout.Infinite))
+            {
                 next();
+                Interlocked.Decrement(ref _pending);
+            }
         }
 
         internal static void Launch(Intent intent)

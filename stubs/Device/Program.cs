@@ -26,17 +26,20 @@ public static class Program
             ? typeof(SellaRo.Droid.MainActivity)
             : types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         var inputEnded = false;
-        new Thread(() =>
+        var reader = new Thread(() =>
         {
             string line;
             while ((line = Console.ReadLine()) != null)
             {
                 var action = line;
+                Device.WaitUntilIdle();
                 Device.Post(() => Do(action));
             }
             inputEnded = true;
             Device.Post(() => { });
-        }) { IsBackground = true }.Start();
+        }) { IsBackground = true };
+        // The user acts once the app is up.
+        Device.Post(reader.Start);
         Device.Run(types.First(t => t.IsDefined(typeof(ApplicationAttribute))), launcher, () => inputEnded);
     }
 
