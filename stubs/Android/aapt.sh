@@ -5,7 +5,7 @@
 # Usage: aapt.sh APP_PROJECT_DIR OUTPUT_DIR NAMESPACE
 set -e
 app=$1 out=$2 ns=$3 here=$(dirname "$0")
-command -v aapt >/dev/null || { apt-get update -qq && apt-get install -y -qq aapt; } >&2
+command -v aapt >/dev/null || { apt-get update -qq && apt-get install -y -qq aapt; } >/dev/null
 rm -rf "$out/res" "$out/gen" && mkdir -p "$out/res" "$out/gen"
 aapt package -f -x -M "$here/framework/AndroidManifest.xml" -S "$here/framework/res" -F "$out/framework.apk"
 names=
