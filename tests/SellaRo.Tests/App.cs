@@ -66,6 +66,13 @@ namespace SellaRo.Tests
             return app;
         }
 
+        /// <summary>The page reports the user logged in; returns once the app has taken it.</summary>
+        public void LogIn()
+        {
+            Send("page onUserLoggedIn {\"callback\":\"loggedIn\"}");
+            Until("js: loggedIn()");
+        }
+
         /// <summary>Runs the action, then a toast: what the app printed in between.</summary>
         public List<string> After(string action)
         {

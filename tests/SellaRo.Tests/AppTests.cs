@@ -122,8 +122,7 @@ namespace SellaRo.Tests
         {
             using (var app = App.Started())
             {
-                app.Send("page onUserLoggedIn {\"callback\":\"loggedIn\"}");
-                app.Until("js: loggedIn()");
+                app.LogIn();
                 app.Send("back");
                 app.Until("dialog: Do you really want to log out? [Yes] [No]");
                 Assert.DoesNotContain("finish: MainActivity", app.After("press No"));

@@ -8,12 +8,6 @@ namespace SellaRo.Tests
     /// <summary>Push notifications and what the device does: network, keyboard, scrolling, restore.</summary>
     public class DeviceTests
     {
-        private static void LogIn(App app)
-        {
-            app.Send("page onUserLoggedIn {\"callback\":\"loggedIn\"}");
-            app.Until("js: loggedIn()");
-        }
-
         [Fact]
         public void RegistrationTokenReachesThePage()
         {
@@ -21,7 +15,7 @@ namespace SellaRo.Tests
             {
                 var first = app.Until("\";").Last();
                 Assert.Matches("^js: window.DEVICE_TOKEN = \"\\w+\";$", first);
-                LogIn(app);
+                app.LogIn();
                 app.Send("page registerNotificationToken");
                 var second = app.Until("registerDevice();").Last();
                 Assert.NotEqual(first.Replace("\";", ""), second.Replace("\";registerDevice();", ""));
@@ -47,7 +41,7 @@ namespace SellaRo.Tests
                 // Logged out, it is only kept as the notification on start.
                 var settings = Path.Combine(app.Data, "files", "settings.json");
                 Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(settings).Contains("NotificationOnStart"), 10000));
-                LogIn(app);
+                app.LogIn();
                 app.Send("push not json");
                 app.Send("push {\"game\": 2}");
                 var opened = app.Until("js: openPushGameMessage(").Where(l => l.Contains("openPushGameMessage"));
