@@ -52,9 +52,11 @@ namespace Acr.Settings
             }
         }
 
+        // Written whole, then moved over the old file, so a process killed while saving keeps the last store.
         private void Save()
         {
-            File.WriteAllText(_path, JsonConvert.SerializeObject(_values, Formatting.Indented));
+            File.WriteAllText(_path + ".new", JsonConvert.SerializeObject(_values, Formatting.Indented));
+            File.Move(_path + ".new", _path, true);
         }
     }
 }
