@@ -302,7 +302,7 @@ namespace SellaRo.Core
 
         /// <summary>
         /// Reloads stored values into the backing fields, mostly without writing back. ImageCache
-        /// and AuthCookies go through their setters, so both are saved again.
+        /// goes through its setter, so it is saved again.
         /// </summary>
         public void Load()
         {
@@ -353,9 +353,7 @@ namespace SellaRo.Core
             var cookies = settingsService.Get<List<Cookie>>(PARAMS.AuthCookies, null);
             if (cookies != null)
             {
-                // The setter saves the empty collection before it is filled; the Add calls after
-                // it are not saved.
-                AuthCookies = new CookieCollection();
+                _authCookies = new CookieCollection();
                 foreach (var item in cookies)
                 {
                     AuthCookies.Add(item);

@@ -17,7 +17,7 @@ namespace SellaRo.Core
         {
             JsFunctions function;
             // An unknown name returns null at once, so no callback runs.
-            if (!Enum.TryParse(jsEvent.Name, out function))
+            if (jsEvent == null || !Enum.TryParse(jsEvent.Name, out function))
                 return null;
             string callback = null;
 
@@ -79,7 +79,7 @@ namespace SellaRo.Core
 
                 case JsFunctions.getGameImageLocalUrl:
                     string url = null;
-				    if (jsEvent.Parameters.Keys.Contains ("url"))
+				    if (jsEvent.Parameters != null && jsEvent.Parameters.Keys.Contains ("url"))
 					    url = (string)jsEvent.Parameters ["url"];
                     
                     // Returns straight away, skipping the generic callback call below.

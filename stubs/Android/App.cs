@@ -62,6 +62,7 @@ namespace Android.App
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnBackPressed() { Finish(); }
 
@@ -71,6 +72,7 @@ namespace Android.App
         public T FindViewById<T>(int id) where T : View { return (T)ContentView.Find(v => v.Id == id); }
 
         internal void Create() { OnCreate(null); }
+        internal void Destroy() { OnDestroy(); }
 
         internal void Show()
         {

@@ -140,6 +140,7 @@ namespace Android
             var wasResumed = activity.Resumed;
             activity.Stop();
             Activities.Remove(activity);
+            activity.Destroy();
             Show("finish: " + activity.GetType().Name);
             if (wasResumed && Activities.Count > 0)
                 Activities.Last().Show();

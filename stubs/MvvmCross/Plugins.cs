@@ -16,7 +16,13 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
         public object Sender { get; private set; }
     }
 
-    public sealed class MvxSubscriptionToken { }
+    /// <summary>Disposing it ends the subscription.</summary>
+    public sealed class MvxSubscriptionToken : IDisposable
+    {
+        private readonly Action _unsubscribe;
+        public MvxSubscriptionToken(Action unsubscribe) { _unsubscribe = unsubscribe; }
+        public void Dispose() { _unsubscribe(); }
+    }
 
     public interface IMvxMessenger
     {
@@ -51,9 +57,10 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
                 else
                     _mainThread.Post(_ => deliveryAction((TMessage)message), null);
             };
+            var subscription = new KeyValuePair<Type, Action<MvxMessage>>(typeof(TMessage), deliver);
             lock (_subscriptions)
-                _subscriptions.Add(new KeyValuePair<Type, Action<MvxMessage>>(typeof(TMessage), deliver));
-            return new MvxSubscriptionToken();
+                _subscriptions.Add(subscription);
+            return new MvxSubscriptionToken(() => { lock (_subscriptions) _subscriptions.Remove(subscription); });
         }
     }
 }

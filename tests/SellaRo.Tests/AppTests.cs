@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -104,6 +107,20 @@ namespace SellaRo.Tests
             {
                 var stored = JObject.Parse(File.ReadAllText(Path.Combine(data, "files", "settings.json")));
                 Assert.True(bool.Parse((string)stored["LockToPortraitMode"]));
+            }
+        }
+
+        [Fact]
+        public void StoredCookiesAreKeptAtStart()
+        {
+            var data = Directory.CreateTempSubdirectory("sellaro").FullName;
+            var settings = Path.Combine(Directory.CreateDirectory(Path.Combine(data, "files")).FullName, "settings.json");
+            var cookies = JsonConvert.SerializeObject(new List<Cookie> { new Cookie("session", "abc", "/", "app.example") });
+            File.WriteAllText(settings, JsonConvert.SerializeObject(new Dictionary<string, string> { { "AuthCookies", cookies } }));
+            using (App.Started(data))
+            {
+                var stored = JsonConvert.DeserializeObject<List<Cookie>>((string)JObject.Parse(File.ReadAllText(settings))["AuthCookies"]);
+                Assert.Equal("session=abc", Assert.Single(stored).ToString());
             }
         }
 

@@ -148,10 +148,10 @@ namespace SellaRo.Droid
         public override void OnBackPressed()
         {
             //During services communication with server app ignore back button
-            if (Settings.AppState.QueueIsBusy)
+            if (Settings.AppState != null && Settings.AppState.QueueIsBusy)
                 return;
 
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean && _webView.CanGoBack())
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean && _webView != null && _webView.CanGoBack())
             {
                 _webView.GoBack();
             }
@@ -304,8 +304,20 @@ namespace SellaRo.Droid
         public override void OnConfigurationChanged(Configuration newConfig)
         {
             base.OnConfigurationChanged(newConfig);
+            //A restored MainActivity has no web view until SplashScreen has set the app up
+            if (_webView == null)
+                return;
             AppHelpers.OnLayoutChanged();
             _webView.LoadUrl(string.Format("javascript:$('#login').css('height', {0});", newConfig.ScreenHeightDp));
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            foreach (var token in new[] { _pushNotificationMessageToken, _lockToPortraitModeMessageToken, _pageLoadedMessageToken, _userLoggedInMessageToken,
+                _evaluateJSMessageToken, _alertMessageToken, _openUrlInBrowserMessageToken, _redirectToUrlMessageToken, _toastMessageToken, _registerNotificationMessageToken })
+                if (token != null)
+                    token.Dispose();
         }
 
         #region MyRegion
