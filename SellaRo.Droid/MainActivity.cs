@@ -107,8 +107,7 @@ namespace SellaRo.Droid
             if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
             {
                 #pragma warning disable 612, 618
-                var databasePath = global::Android.App.Application.Context.GetDir("database", FileCreationMode.Private).Path;
-                _webView.Settings.DatabasePath = databasePath;
+                _webView.Settings.DatabasePath = global::Android.App.Application.Context.GetDir("database", FileCreationMode.Private).Path;
                 #pragma warning restore 612, 618
             }
             else
@@ -320,7 +319,7 @@ namespace SellaRo.Droid
                     token.Dispose();
         }
 
-        #region MyRegion
+        #region Fields
         private WebView _webView;
         private LinearLayout _linearLayout;
         private MvxSubscriptionToken _pushNotificationMessageToken;
@@ -407,12 +406,12 @@ namespace SellaRo.Droid
 
                 public void OnScrollViewTo(int scrollY)
                 {
-                    var temp = scrollY - _scrollView.ScrollY + 70/*header and footer offset*/;
-                    if (temp >= _scrollView.Height)
+                    var yInView = scrollY - _scrollView.ScrollY + 70/*header and footer offset*/;
+                    if (yInView >= _scrollView.Height)
                     {
-                        ScrollViewTo(temp - _scrollView.Height + _scrollView.ScrollY + 70);
+                        ScrollViewTo(yInView - _scrollView.Height + _scrollView.ScrollY + 70);
                     }
-                    else if (temp <= 0)
+                    else if (yInView <= 0)
                         ScrollViewTo(_scrollView.ScrollY/2);
                 }
 
