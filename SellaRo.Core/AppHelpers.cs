@@ -145,8 +145,7 @@ namespace SellaRo.Core
 
         private static void RunJS(string javascript)
         {
-            var messenger = Mvx.Resolve<IMvxMessenger>();
-            messenger.Publish<EvaluateJSMessage>(new EvaluateJSMessage(new object(), javascript));
+            Mvx.Resolve<IMvxMessenger>().Publish<EvaluateJSMessage>(new EvaluateJSMessage(new object(), javascript));
         }
 
         /// <summary>

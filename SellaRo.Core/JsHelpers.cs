@@ -21,7 +21,7 @@ namespace SellaRo.Core
                 return null;
             string callback = null;
 
-            if(jsEvent != null && jsEvent.Parameters != null)
+            if(jsEvent.Parameters != null)
             {
                 // The callback is optional; without it, only the action runs.
                 if(jsEvent.Parameters.Keys.Contains("callback"))
@@ -45,13 +45,11 @@ namespace SellaRo.Core
                     break;
 
                 case JsFunctions.openUrlInBrowser:
-                    var globalUrl = (string)jsEvent.Parameters["url"];
-                    Mvx.Resolve<IMvxMessenger>().Publish<OpenUrlInBrowserMessage>(new OpenUrlInBrowserMessage(new object(), globalUrl));
+                    Mvx.Resolve<IMvxMessenger>().Publish<OpenUrlInBrowserMessage>(new OpenUrlInBrowserMessage(new object(), (string)jsEvent.Parameters["url"]));
                     break;
 
                 case JsFunctions.redirectToUrl:
-                    var redirectToUrl = (string)jsEvent.Parameters["url"];
-                    Mvx.Resolve<IMvxMessenger>().Publish<RedirectToUrlMessage>(new RedirectToUrlMessage(new object(), redirectToUrl));
+                    Mvx.Resolve<IMvxMessenger>().Publish<RedirectToUrlMessage>(new RedirectToUrlMessage(new object(), (string)jsEvent.Parameters["url"]));
                     break;
 
                 case JsFunctions.onGameMessagesCountChanged:
@@ -73,8 +71,7 @@ namespace SellaRo.Core
                     break;
 
                 case JsFunctions.lockScreenToPortraitMode:
-                    var isLocked = (bool)jsEvent.Parameters["isLocked"];
-                    Mvx.Resolve<IMvxMessenger>().Publish<LockToPortraitModeMessage>(new LockToPortraitModeMessage(new object(), isLocked));
+                    Mvx.Resolve<IMvxMessenger>().Publish<LockToPortraitModeMessage>(new LockToPortraitModeMessage(new object(), (bool)jsEvent.Parameters["isLocked"]));
                     break;
 
                 case JsFunctions.getGameImageLocalUrl:
