@@ -295,8 +295,7 @@ namespace SellaRo.Core
         /// </summary>
         public void SaveImageCache()
         {
-            _settingsService.Set<IDictionary<string, LocalImage>>(PARAMS.ImageCache, ImageCache);
-			if (ImageCache != null) _settingsService.Set<IDictionary<string, LocalImage>>(PARAMS.ImageCache, ImageCache);
+            if (ImageCache != null) _settingsService.Set<IDictionary<string, LocalImage>>(PARAMS.ImageCache, ImageCache);
             else _settingsService.Remove(PARAMS.ImageCache);
         }
 
